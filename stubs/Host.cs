@@ -94,9 +94,9 @@ namespace UnityEngine
 
         static bool Ready(Routine routine)
         {
-            object wait = routine.enumerator.Current;
             if (routine.frame >= frameCount)
                 return false;
+            object wait = routine.enumerator.Current;
             if (wait is WaitForSeconds)
                 return time >= routine.since + ((WaitForSeconds)wait).seconds;
             if (wait is WaitUntil)

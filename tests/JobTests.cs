@@ -506,6 +506,7 @@ public class JobTests
         Assert.Equal(1, data.KeyCount);
         Assert.Equal(2, items.keysNeeded);
         Assert.True(Player().isHit);
+        Assert.True(GameManager.instance.gameOverPanel.activeSelf);
     }
 
     [Fact]
