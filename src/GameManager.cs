@@ -11,8 +11,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// ItemsManager calls this every frame while the player stays hit without keys, so it only
-    /// shows the panel.
+    /// ItemsManager calls this when the run ends: without enough keys, or when the revive bar runs
+    /// out.
     /// </summary>
     public void GameOver()
     {

@@ -279,6 +279,8 @@ public class ItemsManager : MonoBehaviour
         }
         else
         {
+            // isHit is cleared so the run ends once, as when the revive bar runs out.
+            playerController.isHit = false;
             Death();
         }
     }

@@ -105,6 +105,7 @@ public class MenuManager : MonoBehaviour {
     public float waitTimeRewardVideo = 18000000f;
     public AudioSource[] audioSource;
     private bool musicCoroutineIsRunning;
+    private IEnumerator musicTimer;
     public GameObject rewardVideoRewardedPopUp;
 
     void Awake()
@@ -604,7 +605,7 @@ public class MenuManager : MonoBehaviour {
         // Play comes after the buttons are switched, so exactly one stop button is shown while a
         // clip plays.
         audioSource[1].Play();
-        StartCoroutine(TimerMusic(stopMusic1, playMusic1));
+        StartCoroutine(musicTimer = TimerMusic(stopMusic1, playMusic1));
     }
     public void PlayMusic2()
     {
@@ -621,7 +622,7 @@ public class MenuManager : MonoBehaviour {
         stopMusic1.SetActive(false);
         stopMusic3.SetActive(false);
         audioSource[1].Play();
-        StartCoroutine(TimerMusic(stopMusic2, playMusic2));
+        StartCoroutine(musicTimer = TimerMusic(stopMusic2, playMusic2));
     }
     public void PlayMusic3()
     {
@@ -638,7 +639,7 @@ public class MenuManager : MonoBehaviour {
         stopMusic2.SetActive(false);
         stopMusic1.SetActive(false);
         audioSource[1].Play();
-        StartCoroutine(TimerMusic(stopMusic3, playMusic3));
+        StartCoroutine(musicTimer = TimerMusic(stopMusic3, playMusic3));
 
 
     }
@@ -657,7 +658,7 @@ public class MenuManager : MonoBehaviour {
         stopMusic2.SetActive(false);
         stopMusic3.SetActive(false);
         audioSource[1].Play();
-        StartCoroutine(TimerMusic(stopMusic0, playMusic0));
+        StartCoroutine(musicTimer = TimerMusic(stopMusic0, playMusic0));
     }
 
     public void StopMusic0()
@@ -665,7 +666,7 @@ public class MenuManager : MonoBehaviour {
         audioSource[1].Stop();
         stopMusic0.SetActive(false);
         playMusic0.SetActive(true);
-        StopCoroutine(TimerMusic(stopMusic0, playMusic0));
+        if (musicTimer != null) StopCoroutine(musicTimer);
     }
 
     public void StopMusic1()
@@ -673,7 +674,7 @@ public class MenuManager : MonoBehaviour {
         audioSource[1].Stop();
         stopMusic1.SetActive(false);
         playMusic1.SetActive(true);
-        StopCoroutine(TimerMusic(stopMusic1, playMusic1));
+        if (musicTimer != null) StopCoroutine(musicTimer);
 
     }
 
@@ -682,7 +683,7 @@ public class MenuManager : MonoBehaviour {
         audioSource[1].Stop();
         stopMusic2.SetActive(false);
         playMusic2.SetActive(true);
-        StopCoroutine(TimerMusic(stopMusic2, playMusic2));
+        if (musicTimer != null) StopCoroutine(musicTimer);
 
     }
 
@@ -691,7 +692,7 @@ public class MenuManager : MonoBehaviour {
         audioSource[1].Stop();
         stopMusic3.SetActive(false);
         playMusic3.SetActive(true);
-        StopCoroutine(TimerMusic(stopMusic3, playMusic3));
+        if (musicTimer != null) StopCoroutine(musicTimer);
     }
 
     IEnumerator TimerMusic(GameObject stopMusic, GameObject playMusic)

@@ -354,6 +354,7 @@ public class JobTests
     [Fact]
     public void CameraBacksOffOnHitAndResetsOnRespawn()
     {
+        data.KeyCount = 1;
         ItemsManager items = OpenGame();
         Transform camera = UnityEngine.Object.FindObjectOfType<CameraController>().transform;
         Player().isHit = true;
@@ -500,12 +501,13 @@ public class JobTests
         Player().isHit = true;
         Frames(1);
         Assert.False(items.panel.activeSelf);
+        Assert.False(Player().isHit);
         Assert.True(GameManager.instance.gameOverPanel.activeSelf);
         items.UseKey();
         Frames(1);
         Assert.Equal(1, data.KeyCount);
         Assert.Equal(2, items.keysNeeded);
-        Assert.True(Player().isHit);
+        Assert.False(items.respawned);
         Assert.True(GameManager.instance.gameOverPanel.activeSelf);
     }
 
