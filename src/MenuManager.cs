@@ -747,7 +747,7 @@ public class MenuManager : MonoBehaviour {
             // Seconds still to wait. For example, one hour after the last video m = 3,600,000, so
             // waitTime = (18,000,000 - 3,600,000) / 1000 = 14,400 s. A negative value means the
             // cooldown is over.
-            float waitTime = (waitTimeRewardVideo - (float)m) / 1000f;
+            float waitTime = (waitTimeRewardVideo - m) / 1000f;
             if (waitTime < 0)
             {
             // Clears the countdown so no stale time stays visible next to a usable button.
@@ -781,7 +781,7 @@ public class MenuManager : MonoBehaviour {
                     // seconds for the label.
                     ulong diff = ((ulong)DateTime.Now.Ticks - LastRewardedVideoPlayed);
                     ulong m = diff / TimeSpan.TicksPerMillisecond;
-                    float waitTime = (waitTimeRewardVideo - (float)m) / 1000f;
+                    float waitTime = (waitTimeRewardVideo - m) / 1000f;
                     // 1 hour = 3600
 
                     string text = string.Empty;
