@@ -13,7 +13,7 @@ public class CameraController : MonoBehaviour
     void Start()
     {
         playerController = GameObject.FindGameObjectWithTag("Player").gameObject.GetComponent<PlayerController>();
-        lookAt = GameObject.FindGameObjectWithTag("Player").transform; ;
+        lookAt = GameObject.FindGameObjectWithTag("Player").transform;
         anim = GetComponentInChildren<Animator>();
         transform.position = lookAt.transform.position + offSet;
     }
